@@ -1,0 +1,7 @@
+namespace BrisaRio.Core.Models.CRM.ProductUpdates
+{
+    public interface IProductUpdateService
+    {
+        Task<CRMApiResponse> GetProductUpdate();
+    }
+}

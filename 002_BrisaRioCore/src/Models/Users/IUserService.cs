@@ -1,0 +1,18 @@
+#nullable enable
+using System.Collections.ObjectModel;
+namespace BrisaRio.Core.Models.Users
+{
+    public interface IUserService
+    {
+        Task<(bool?, string, Guid?)> SaveUser(User user);
+        Task<(bool?, string)> UpdateUser(Guid userID, User user);
+        Task UpdateUserPassword(Guid? userID, User user);
+        Task<bool> ValidateUserName(string userName);
+        Task<ObservableCollection<User>> GetUsersList();
+        Task<User> GetUserByID(Guid userID);
+        Task<string> GetUserEmailIDByUserName(string userName);
+        Task<Guid> GetUserIDByUserName(string userName);
+        Task<bool> GetUserNameExists(Guid? userID, string userName);
+        Task<(bool?, string)> DeleteUser(Guid userID);
+    }
+}
