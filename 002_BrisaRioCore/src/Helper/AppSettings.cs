@@ -13,5 +13,7 @@ namespace BrisaRio.Core.Helper
         public static string NetworkSoftwarePath { get; set; } = string.Empty;
         public static string CustomerID { get; set; } = string.Empty;
         public static string ColorTheme { get; set; } = "Light";
+        // The CRM / activation server's address: a setting, never a fixed host.
+        public static string CRMApiUrl { get; set; } = Environment.GetEnvironmentVariable("TORVADOR_CRM_URL") ?? string.Empty;
     }
 }

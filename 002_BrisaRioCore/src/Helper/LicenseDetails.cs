@@ -1,6 +1,4 @@
 using System.Data;
-using System.Windows.Controls;
-using System.Windows;
 using BrisaRio.Core.Helper;
 using System.Security.Cryptography;
 using System.Text;

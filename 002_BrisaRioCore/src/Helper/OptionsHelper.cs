@@ -1,5 +1,4 @@
 using System.Data;
-using System.Windows;
 using static BrisaRio.Core.Helper.BrisaRioFunctions;
 using BrisaRio.Core.Models.Options;
 using System.Linq;

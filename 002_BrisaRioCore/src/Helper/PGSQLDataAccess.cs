@@ -49,7 +49,7 @@ namespace BrisaRio.Core.Helper
             }
             return returnValue;
         }
-        public static async Task<int?> SQLExecuteNonQueryAsync(string databaseName, string commandText, Action<NpgsqlCommand> addParameters)
+        public static async Task<int?> SQLExecuteNonQueryAsync(string databaseName, string commandText, Action<NpgsqlCommand> addParameters = null)
         {
             int? returnValue = 0;
             try
@@ -82,7 +82,7 @@ namespace BrisaRio.Core.Helper
             }
             return returnValue;
         }
-        public static async Task<object> SQLExecuteScalarAsync(string databaseName, string commandText, Action<NpgsqlCommand> addParameters)
+        public static async Task<object> SQLExecuteScalarAsync(string databaseName, string commandText, Action<NpgsqlCommand> addParameters = null)
         {
             object returnValue;
             try

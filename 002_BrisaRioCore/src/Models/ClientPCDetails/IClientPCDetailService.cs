@@ -4,8 +4,8 @@ namespace BrisaRio.Core.Models.ClientPCDetails
 {
     public interface IClientPCDetailService
     {
-        Task<(bool?, string, Guid?)> SaveClientPCDetail(ClientPCDetail clientPCDetail);
+        Task<(bool? success, string message, Guid? insertedID)> SaveClientPCDetail(ClientPCDetail clientPCDetail);
         Task<ObservableCollection<ClientPCDetail>> GetClientPCDetails();
-        Task<(bool?, string)> DeleteClientPCDetail(Guid clientPCDetailID);
+        Task<(bool? success, string message)> DeleteClientPCDetail(Guid clientPCDetailID);
     }
 }

@@ -3,8 +3,8 @@ namespace BrisaRio.Core.Models.Licenses
 {
     public interface ILicenseService
     {
-        Task<(bool?, string)> SaveLicense(License license);
-        Task<(bool?, string)> DeleteLicense(Guid licenseID);
-        Task<(bool?, string)> DeleteLicenseByProductID(int productID);
+        Task<(bool? success, string message)> SaveLicense(License license);
+        Task<(bool? success, string message)> DeleteLicense(Guid licenseID);
+        Task<(bool? success, string message)> DeleteLicenseByProductID(int productID);
     }
 }

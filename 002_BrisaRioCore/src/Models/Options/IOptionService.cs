@@ -4,8 +4,8 @@ namespace BrisaRio.Core.Models.Options
 {
     public interface IOptionService
     {
-        Task<(bool?, string, Guid?)> SaveOption(Option option);
-        Task<(bool?, string)> UpdateOption(Option option);
+        Task<(bool? success, string message, Guid? insertedID)> SaveOption(Option option);
+        Task<(bool? success, string message)> UpdateOption(Option option);
         Task<ObservableCollection<Option>> GetOptions();
     }
 }

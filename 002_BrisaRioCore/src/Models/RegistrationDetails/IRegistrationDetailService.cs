@@ -3,6 +3,6 @@ namespace BrisaRio.Core.Models.RegistrationDetails
 {
     public interface IRegistrationDetailService
     {
-        Task<(bool?, string, Guid?)> SaveRegistrationDetails(RegistrationDetail registrationDetail);
+        Task<(bool? success, string message, Guid? insertedID)> SaveRegistrationDetails(RegistrationDetail registrationDetail);
     }
 }

@@ -4,9 +4,9 @@ namespace BrisaRio.Core.Models.SentMails
 {
     public interface ISentMailService
     {
-        Task<(bool?, string, Guid?)> SaveSentMail(SentMail sentMail);
+        Task<(bool? success, string message, Guid? insertedID)> SaveSentMail(SentMail sentMail);
         Task<ObservableCollection<SentMail>> GetSentMails();
         Task<SentMail> GetSentMailByID(Guid sentMailID);
-        Task<(bool?, string)> DeleteSentMail(Guid sentMailID);
+        Task<(bool? success, string message)> DeleteSentMail(Guid sentMailID);
     }
 }

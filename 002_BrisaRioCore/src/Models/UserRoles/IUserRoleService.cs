@@ -4,12 +4,12 @@ namespace BrisaRio.Core.Models.UserRoles
 {
     public interface IUserRoleService
     {
-        Task<(bool?, string, Guid?)> SaveUserRole(UserRole userRole);
-        Task<(bool?, string)> UpdateUserRole(Guid userRoleID, UserRole userRole);
+        Task<(bool? success, string message, Guid? insertedID)> SaveUserRole(UserRole userRole);
+        Task<(bool? success, string message)> UpdateUserRole(Guid userRoleID, UserRole userRole);
         Task<ObservableCollection<UserRole>> GetUserRoles();
         Task<UserRole> GetUserRoleByID(Guid userRoleID);
         Task<bool> GetUserRoleIDInUse(Guid userRoleID);
         Task<bool> GetUserRoleNameExists(Guid? userRoleID, string roleName);
-        Task<(bool?, string)> DeleteUserRole(Guid userRoleID);
+        Task<(bool? success, string message)> DeleteUserRole(Guid userRoleID);
     }
 }

@@ -4,8 +4,8 @@ namespace BrisaRio.Core.Models.Users
 {
     public interface IUserService
     {
-        Task<(bool?, string, Guid?)> SaveUser(User user);
-        Task<(bool?, string)> UpdateUser(Guid userID, User user);
+        Task<(bool? Success, string Message, Guid? InsertedID)> SaveUser(User user);
+        Task<(bool? Success, string Message)> UpdateUser(Guid userID, User user);
         Task UpdateUserPassword(Guid? userID, User user);
         Task<bool> ValidateUserName(string userName);
         Task<ObservableCollection<User>> GetUsersList();
@@ -13,6 +13,6 @@ namespace BrisaRio.Core.Models.Users
         Task<string> GetUserEmailIDByUserName(string userName);
         Task<Guid> GetUserIDByUserName(string userName);
         Task<bool> GetUserNameExists(Guid? userID, string userName);
-        Task<(bool?, string)> DeleteUser(Guid userID);
+        Task<(bool? Success, string Message)> DeleteUser(Guid userID);
     }
 }

@@ -6,7 +6,6 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using BrisaRio.Core.Helper;
 using BrisaRio.Core.Models.CRM.Partners;
-using BrisaRio.Core.Helper.Models;
 
 namespace BrisaRio.Core.Models.CRM.Partners
 {

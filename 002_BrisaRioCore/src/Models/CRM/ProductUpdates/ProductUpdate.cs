@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using BrisaRio.Core.Helper;
-using BrisaRio.Core.Helper.Models;
 
 namespace BrisaRio.Core.Models.CRM.ProductUpdates
 {

@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using BrisaRio.Core.Helper;
-using BrisaRio.Core.Helper.Models;
 
 namespace BrisaRio.Core.Models.CRM.ProductUpdates
 {
