@@ -1,0 +1,66 @@
+using BrisaRio.Core.Helper;
+using Xunit;
+
+namespace BrisaRio.Tests
+{
+    [Collection("Database")]
+    public class DatabaseTests
+    {
+        [Fact]
+        public async Task CreatesAndUpdatesTheDatabase()
+        {
+            string[] tables = { "users", "user_roles", "user_role_permission", "registration_details", "licenses", "products_master",
+                "client_pc_details", "mail_accounts", "sent_mails", "state_master", "year_master", "contact_details", "options", "db_version" };
+            long found = (long)await PGSQLDataAccess.SQLExecuteScalarAsync("BrisaRio",
+                "SELECT count(*) FROM information_schema.tables WHERE table_schema = 'public' AND table_name = ANY(@names)",
+                CM => CM.Parameters.AddWithValue("names", tables));
+            Assert.Equal(tables.Length, found);
+            Assert.True(await DatabaseFunctions.IsDatabaseExists("BrisaRio"));
+            Assert.False(await DatabaseFunctions.IsDatabaseExists("NoSuchBrisaRioDatabase"));
+            Assert.Equal(1000, await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
+
+            await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "UPDATE db_version SET db_version = '0.9.0.0'");
+            await DatabaseFunctions.ExecuteStoredProcedurePG(DatabaseFixture.UpdateScript, typeof(DatabaseTests).Assembly, "sp_update_torvador_pro_tables", "BrisaRio");
+            Assert.Equal(Convert.ToInt32(BrisaRioFunctions.LatestBrisaRioDBVersion.Replace(".", "")), await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
+        }
+
+        [Fact]
+        public async Task AMissingScriptIsReported()
+        {
+            await Assert.ThrowsAsync<FileNotFoundException>(() => DatabaseFunctions.ExecuteStoredProcedurePG(
+                "BrisaRio.Scripts.SQL.StoredProcedures.NoSuchScript.sql", typeof(DatabaseTests).Assembly, "sp_create_torvador_pro_tables", "BrisaRio"));
+        }
+
+        [Fact]
+        public async Task LogsTheSeededAdministratorIn()
+        {
+            Assert.True(await UserHelper.ValidateUser("admin", "admin", true));
+            Assert.Equal("admin", UserHelper.UserName);
+            Assert.True(UserHelper.IsAdmin);
+            Assert.True(UserHelper.IsSystemDefined);
+
+            Assert.False(await UserHelper.ValidateUser("admin", "wrong", false));
+            Assert.False(await UserHelper.ValidateUser("nobody", "admin", false));
+        }
+
+        [Fact]
+        public async Task SetsOptionsFromTheSeed()
+        {
+            OptionsHelper.LoginSystem = false;
+            await OptionsHelper.SetOptions();
+            Assert.True(OptionsHelper.LoginSystem);
+        }
+
+        [Fact]
+        public async Task AnswersFromTheMasterTables()
+        {
+            await TorvaDorMasterTables.SetMasterTables();
+
+            Assert.Equal("2026-2027", BrisaRioFunctions.GetFinYearByYearID(LicenseDetails.YearAvailable));
+            Assert.Equal(LicenseDetails.YearAvailable, BrisaRioFunctions.GetYearIDByFinYear("2026-2027"));
+            Assert.Equal(0, BrisaRioFunctions.GetYearIDByFinYear("1999-2000"));
+            Assert.Equal("Select", BrisaRioFunctions.GetAllStates()[0].StateName);
+            Assert.Equal("Maharashtra", BrisaRioFunctions.GetStateNameByITStateID(19));
+        }
+    }
+}
