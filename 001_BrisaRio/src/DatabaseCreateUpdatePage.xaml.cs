@@ -35,7 +35,7 @@ namespace BrisaRio
                         string sqlText = string.Empty;
                         sqlText = @"
                                 SELECT 
-                                    pgp_sym_decrypt(machine_id::bytea, 'YOUR_ENCRYPTION_KEY')::text 
+                                    pgp_sym_decrypt(machine_id::bytea, 'LICENSE_ENCRYPTION_KEY')::text 
                                     AS machine_id
                                 FROM licenses
                                 WHERE machine_id IS NOT NULL

@@ -27,5 +27,17 @@ namespace BrisaRio.Core.Helper
             catch (HttpRequestException) { return null; }
             catch (TaskCanceledException) { return null; }
         }
+
+        /// <summary>
+        /// Whether the CRM / activation server answers; no other host is contacted.
+        /// </summary>
+        public static async Task<bool> IsInternetAvailable()
+        {
+            try
+            {
+                return await TorvaDorCRMApiUri() != null;
+            }
+            catch (Exception) { throw; }
+        }
     }
 }

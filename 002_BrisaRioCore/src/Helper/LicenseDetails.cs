@@ -37,7 +37,7 @@ namespace BrisaRio.Core.Helper
             string location = @"SOFTWARE\Microsoft\Cryptography";
             string name = "MachineGuid";
 
-            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(location))
+            using (RegistryKey rk = Registry.LocalMachine?.OpenSubKey(location))
             {
                 if (rk != null)
                 {

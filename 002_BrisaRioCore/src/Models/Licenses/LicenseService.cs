@@ -91,7 +91,7 @@ namespace BrisaRio.Core.Models.Licenses
                     CM.Parameters.AddWithValue("demo_date", license.DemoDate != null ?  Convert.ToDateTime(license.DemoDate).ToString("dd/MM/yyyy") : DBNull.Value);
                     CM.Parameters.AddWithValue("license_status", license.LicenseStatus != null && !string.IsNullOrEmpty(license.LicenseStatus) ? license.LicenseStatus : DBNull.Value);
                     CM.Parameters.AddWithValue("remarks", license.Remarks != null && !string.IsNullOrEmpty(license.Remarks) ? license.Remarks : DBNull.Value);
-                    CM.Parameters.AddWithValue("encrypt_key", "<ENCRYPTION_KEY>");
+                    CM.Parameters.AddWithValue("encrypt_key", "LICENSE_ENCRYPTION_KEY");
 
                 });
 
