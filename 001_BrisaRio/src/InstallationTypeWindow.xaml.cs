@@ -1,4 +1,3 @@
-using MahApps.Metro;
 using System;
 using System.Diagnostics;
 using System.Windows;

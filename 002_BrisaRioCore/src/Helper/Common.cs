@@ -1,4 +1,7 @@
+using System.Diagnostics;
+using System.Globalization;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 
 namespace BrisaRio.Core.Helper
 {
@@ -36,6 +39,58 @@ namespace BrisaRio.Core.Helper
             try
             {
                 return await TorvaDorCRMApiUri() != null;
+            }
+            catch (Exception) { throw; }
+        }
+
+        /// <summary>
+        /// The text in the case asked for: "TITLE" gives Title Case; any other case leaves it as it is.
+        /// </summary>
+        public static string ConvertTextCase(string text, string textCase)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(text) || textCase != "TITLE")
+                {
+                    return text;
+                }
+                return CultureInfo.CurrentCulture.TextInfo.ToTitleCase(text.ToLower());
+            }
+            catch (Exception) { throw; }
+        }
+
+        public static bool IsValidEmailID(string emailID)
+        {
+            return !string.IsNullOrEmpty(emailID) && Regex.IsMatch(emailID.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+        }
+
+        /// <summary>
+        /// An Indian mobile number: ten digits, the first 6 to 9.
+        /// </summary>
+        public static bool IsValidMobileNo(string mobileNo)
+        {
+            return !string.IsNullOrEmpty(mobileNo) && Regex.IsMatch(mobileNo.Trim(), @"^[6-9][0-9]{9}$");
+        }
+
+        public static bool IsValidDate(string date)
+        {
+            return DateTime.TryParse(date, out _);
+        }
+
+        /// <summary>
+        /// Starts a program elevated (Windows asks for consent) and, when asked to, waits for it to end.
+        /// </summary>
+        public static void RunProcessAsAdmin(string fileName, bool waitForExit)
+        {
+            try
+            {
+                using (Process process = Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true, Verb = "runas" }))
+                {
+                    if (waitForExit)
+                    {
+                        process?.WaitForExit();
+                    }
+                }
             }
             catch (Exception) { throw; }
         }

@@ -5,6 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using BrisaRio.Core.Helper;
 using BrisaRio.UI.Shared.ProductLicense;
+using BrisaRio.Core.Models.CRM;
+using BrisaRio.Core.Models.CRM.ProductUpdates;
+using Newtonsoft.Json;
 
 namespace BrisaRio.UI.Shared.Help
 {
@@ -13,6 +16,8 @@ namespace BrisaRio.UI.Shared.Help
     /// </summary>
     public partial class HelpPage : Page
     {
+        private readonly IProductUpdateService productUpdateService = new ProductUpdateService();
+
         public HelpPage()
         {
             InitializeComponent();
@@ -72,8 +77,30 @@ namespace BrisaRio.UI.Shared.Help
             clientPCManageWindow.ShowDialog();
         }
 
-        private void lnkCheckUpdates_Click(object sender, RoutedEventArgs e)
+        private async void lnkCheckUpdates_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                CRMApiResponse cRMApiResponse = await productUpdateService.GetProductUpdate();
+                if (cRMApiResponse != null && cRMApiResponse.status_cd.Equals(0) && cRMApiResponse.error != null)
+                {
+                    MessageBox.Show(cRMApiResponse.error.message + Environment.NewLine + "Please contact product support.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Warning);
+                }
+                else if (cRMApiResponse != null && cRMApiResponse.status_cd.Equals(1) && cRMApiResponse.data != null)
+                {
+                    ProductUpdate productUpdate = JsonConvert.DeserializeObject<ProductUpdate>(cRMApiResponse.data);
+                    MessageBox.Show("Update available: " + productUpdate.ProductName + " " + productUpdate.ProductVersion + Environment.NewLine +
+                        "Download it from: " + productUpdate.UpdateURL, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+                else
+                {
+                    MessageBox.Show("Your software is up to date.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Unable to check for updates." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void lnkOnlineSupport_Click(object sender, RoutedEventArgs e)

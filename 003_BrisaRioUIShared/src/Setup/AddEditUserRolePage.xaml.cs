@@ -4,9 +4,7 @@ using System.Data;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using BrisaRio.Core.Controls;
 using BrisaRio.Core.Models.UserRoles;
-using BrisaRio.Core.Setup;
 
 namespace BrisaRio.UI.Shared.Setup
 {
