@@ -43,6 +43,8 @@ namespace BrisaRio
                         LicenseDetails.MachineID = Convert.ToString(await PGSQLDataAccess.SQLExecuteScalarAsync("BrisaRio", sqlText));
                     }
 
+                    await TorvaDorMasterTables.SetMasterTables();
+                    await LicenseDetails.LoadProductsLicense();
                     await RegistrationHelper.SetRegistrationValues();
                     await OptionsHelper.SetOptions();
 

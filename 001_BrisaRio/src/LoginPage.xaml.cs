@@ -90,7 +90,7 @@ namespace BrisaRio
 				{
 					if (await UserHelper.ValidateUser(cmbUserName.Text, txtPassword.Password, true))
 					{
-						((ContentControl)Application.Current.MainWindow.FindName("sbiServerName")).Content = "User Login: " + UserHelper.UserName;
+						((ContentControl)Application.Current.MainWindow.FindName("sbiUserName")).Content = "User Login: " + UserHelper.UserName;
 						HomePage objHomePage = new HomePage();
 						NavigationService.Navigate(objHomePage);
 					}

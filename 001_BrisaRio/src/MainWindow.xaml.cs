@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BrisaRio.Core.Helper;
 using BrisaRio.UI.Shared;
-using static BrisaRio.Core.Helper.AppCommon;
-using static BrisaRio.UI.Shared.UICommon;
 
 namespace BrisaRio
 {

@@ -2,8 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using BrisaRio.Core.Helper;
-using static BrisaRio.Core.Helper.AppCommon;
-using static BrisaRio.UI.Shared.UICommon;
 
 namespace BrisaRio
 {

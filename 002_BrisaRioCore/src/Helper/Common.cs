@@ -94,5 +94,23 @@ namespace BrisaRio.Core.Helper
             }
             catch (Exception) { throw; }
         }
+
+        /// <summary>
+        /// Whether the process runs with administrator rights (elevated on Windows).
+        /// </summary>
+        public static bool IsRunAsAdmin()
+        {
+            return Environment.IsPrivilegedProcess;
+        }
+
+        public static bool ConvertToBoolean(object value)
+        {
+            return bool.TryParse(Convert.ToString(value), out bool result) && result;
+        }
+
+        public static string ConvertToString(object value)
+        {
+            return Convert.ToString(value) ?? string.Empty;
+        }
     }
 }
