@@ -112,5 +112,13 @@ namespace BrisaRio.Core.Helper
         {
             return Convert.ToString(value) ?? string.Empty;
         }
+
+        /// <summary>
+        /// The product's databases (the database utilities list them).
+        /// </summary>
+        public static List<string> GetAllDatabases()
+        {
+            return new List<string> { BrisaRioFunctions.DatabaseName };
+        }
     }
 }
