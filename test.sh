@@ -15,4 +15,5 @@ pg_lsclusters -h | grep -q "^$version main .* online" || $SUDO pg_ctlcluster "$v
 # The core connects as postgres with its default password when the registry holds none (always, off Windows).
 $SUDO runuser -u postgres -- psql -q -c "ALTER USER postgres PASSWORD '<db-password>'"
 
-dotnet test BrisaRio.sln
+dotnet build BrisaRio.sln
+dotnet test BrisaRio.sln --no-build
