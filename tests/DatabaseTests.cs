@@ -60,6 +60,7 @@ namespace BrisaRio.Tests
             Assert.Equal(LicenseDetails.YearAvailable, BrisaRioFunctions.GetYearIDByFinYear("2026-2027"));
             Assert.Equal(0, BrisaRioFunctions.GetYearIDByFinYear("1999-2000"));
             Assert.Equal("Select", BrisaRioFunctions.GetAllStates()[0].StateName);
+            Assert.Single(BrisaRioFunctions.GetAllStates(), state => state.StateName == "Select");
             Assert.Equal("Maharashtra", BrisaRioFunctions.GetStateNameByITStateID(19));
         }
     }

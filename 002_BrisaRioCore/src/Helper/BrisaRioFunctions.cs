@@ -63,7 +63,7 @@ namespace BrisaRio.Core.Helper
             {
                 if (TorvaDorMasterTables.StateMaster != null)
                 {
-                    stateLists = TorvaDorMasterTables.StateMaster;
+                    stateLists = new ObservableCollection<StateMaster>(TorvaDorMasterTables.StateMaster);
                     stateLists.Insert(0, new StateMaster { ID = 0, StateName = "Select" });
                 }
             }

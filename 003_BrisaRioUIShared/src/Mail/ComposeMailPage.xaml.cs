@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using MailKit.Net.Smtp;
 using MimeKit;
 using Microsoft.Win32;
@@ -57,6 +60,24 @@ namespace BrisaRio.UI.Shared.Mail
                     lstAttachments.Items.Add(file);
                 }
             }
+        }
+
+        /// <summary>
+        /// The text of a mail account's footer, which AddEmailAccountWindow saves as RTF.
+        /// </summary>
+        public static string MailFooterToText(string mailFooterText)
+        {
+            if (string.IsNullOrEmpty(mailFooterText) || !mailFooterText.StartsWith(@"{\rtf"))
+            {
+                return mailFooterText;
+            }
+            FlowDocument flowDocument = new FlowDocument();
+            TextRange textRange = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd);
+            using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(mailFooterText)))
+            {
+                textRange.Load(memoryStream, DataFormats.Rtf);
+            }
+            return textRange.Text.Trim();
         }
 
         /// <summary>
@@ -150,7 +171,7 @@ namespace BrisaRio.UI.Shared.Mail
                 ShowProgress();
 
                 MailAccount mailAccount = await mailAccountService.GetMailAccountByID(((MailAccount)cmbMailAccount.SelectedItem).MailAccountID);
-                string footer = await mailAccountService.GetMailFooterText(mailAccount.MailAccountID);
+                string footer = MailFooterToText(await mailAccountService.GetMailFooterText(mailAccount.MailAccountID));
                 List<string> attachments = lstAttachments.Items.Cast<string>().ToList();
 
                 await SendMail(mailAccount, cmbEmailID.Text, txtMailSubject.Text, txtMailHeader.Text, txtMailBody.Text, footer, attachments);

@@ -81,7 +81,7 @@ namespace BrisaRio.UI.Shared.ProductLicense
             try
             {
                 ObservableCollection<StateMaster> lstStateMaster = new ObservableCollection<StateMaster>();
-                lstStateMaster = TorvaDorMasterTables.StateMaster;
+                lstStateMaster = TorvaDorMasterTables.StateMaster == null ? null : new ObservableCollection<StateMaster>(TorvaDorMasterTables.StateMaster);
                 if (lstStateMaster != null && lstStateMaster.Count > 0)
                 {
                     StateMaster stateMaster = new StateMaster();

@@ -51,7 +51,7 @@ namespace BrisaRio.UI.Shared.Setup
 
                 await ComposeMailPage.SendMail(mailAccount, emailID, "TorvaDor Password", "Dear " + user.FullName + ",",
                     "Your TorvaDor password for the user name " + user.UserName + " is: " + user.UserPassword,
-                    await mailAccountService.GetMailFooterText(mailAccount.MailAccountID), Enumerable.Empty<string>());
+                    ComposeMailPage.MailFooterToText(await mailAccountService.GetMailFooterText(mailAccount.MailAccountID)), Enumerable.Empty<string>());
 
                 ShowProgress(false);
                 MessageBox.Show("Your password has been mailed to " + emailID + ".", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
