@@ -17,6 +17,8 @@ namespace BrisaRio.Tests
             Assert.Equal(tables.Length, found);
             Assert.True(await DatabaseFunctions.IsDatabaseExists("BrisaRio"));
             Assert.False(await DatabaseFunctions.IsDatabaseExists("NoSuchBrisaRioDatabase"));
+            Assert.True(await DatabaseFunctions.IsPGSQLTableSpaceExists("pg_default"));
+            Assert.False(await DatabaseFunctions.IsPGSQLTableSpaceExists("NoSuchBrisaRioTS"));
             Assert.Equal(1000, await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
 
             await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "UPDATE db_version SET db_version = '0.9.0.0'");
