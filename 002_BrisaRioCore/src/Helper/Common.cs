@@ -15,7 +15,8 @@ namespace BrisaRio.Core.Helper
         {
             try
             {
-                if (string.IsNullOrWhiteSpace(AppSettings.CRMApiUrl) || !Uri.TryCreate(AppSettings.CRMApiUrl.TrimEnd('/'), UriKind.Absolute, out Uri uri))
+                string url = AppSettings.CRMApiUrl.TrimEnd('/');
+                if (string.IsNullOrWhiteSpace(url) || !Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
                 {
                     return null;
                 }
@@ -23,7 +24,7 @@ namespace BrisaRio.Core.Helper
                 {
                     using (await httpClient.GetAsync(uri))
                     {
-                        return new[] { uri.GetLeftPart(UriPartial.Authority) + uri.AbsolutePath.TrimEnd('/'), uri.Authority };
+                        return new[] { url, uri.Authority };
                     }
                 }
             }
