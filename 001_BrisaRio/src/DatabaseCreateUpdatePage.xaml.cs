@@ -1,10 +1,15 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using BrisaRio.Core.Helper;
+using BrisaRio.Core.Models.ClientPCDetails;
 using BrisaRio.Core.Models.Users;
 using BrisaRio.UI.Shared.Help;
 
@@ -41,6 +46,21 @@ namespace BrisaRio
                                 WHERE machine_id IS NOT NULL
                                 LIMIT 1;";
                         LicenseDetails.MachineID = Convert.ToString(await PGSQLDataAccess.SQLExecuteScalarAsync("BrisaRio", sqlText));
+
+                        // Record this Client PC once, for Manage Client PCs
+                        IClientPCDetailService clientPCDetailService = new ClientPCDetailService();
+                        var clientPCDetails = await clientPCDetailService.GetClientPCDetails();
+                        if (clientPCDetails == null || !clientPCDetails.Any(x => x.ClientPCName == Environment.MachineName))
+                        {
+                            NetworkInterface networkInterface = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(x => x.OperationalStatus == OperationalStatus.Up && x.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+                            IPAddress ipAddress = Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(x => x.AddressFamily == AddressFamily.InterNetwork);
+                            await clientPCDetailService.SaveClientPCDetail(new ClientPCDetail
+                            {
+                                ClientPCName = Environment.MachineName,
+                                ClientPCMacID = networkInterface != null ? networkInterface.GetPhysicalAddress().ToString() : string.Empty,
+                                ClientPCIP = ipAddress != null ? ipAddress.ToString() : string.Empty
+                            });
+                        }
                     }
 
                     await TorvaDorMasterTables.SetMasterTables();

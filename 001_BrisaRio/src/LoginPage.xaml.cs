@@ -110,8 +110,29 @@ namespace BrisaRio
 			Application.Current.Shutdown();
 		}
 
-		private void lnkChangePassword_Click(object sender, RoutedEventArgs e)
+		private async void lnkChangePassword_Click(object sender, RoutedEventArgs e)
 		{
+			try
+			{
+				if (ValidateLoginFields())
+				{
+					if (await UserHelper.ValidateUser(cmbUserName.Text, txtPassword.Password, true))
+					{
+						ChangeUserPasswordWindow objChangePassword = new ChangeUserPasswordWindow();
+						objChangePassword.Owner = Application.Current.MainWindow;
+						objChangePassword.userID = UserHelper.UserID;
+						objChangePassword.userName = UserHelper.UserName;
+						objChangePassword.ShowDialog();
+					}
+					else
+						MessageBox.Show("Invalid User Name or UserPassword. Please enter correct User Name and UserPassword and try again.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Warning);
+				}
+			}
+			catch (Exception ex)
+			{
+                SerilogService.Error("An error occurred", ex);
+                MessageBox.Show("Unable to process." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
 		}
 
 		private void lnkForgotPassword_Click(object sender, RoutedEventArgs e)
