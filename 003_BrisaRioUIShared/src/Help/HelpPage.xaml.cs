@@ -130,7 +130,7 @@ namespace BrisaRio.UI.Shared.Help
 
         private void lnkAbout_Click(object sender, RoutedEventArgs e)
         {
-
+            MessageBox.Show(BrisaRioFunctions.ProductName + Environment.NewLine + "Version: " + System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)

@@ -92,7 +92,7 @@ namespace BrisaRio.UI.Shared.Mail
                     using (MimeMessage message = new MimeMessage())
                     {
                         message.From.Add(new MailboxAddress(mailAccount.AccountName, mailAccount.EmailID));
-                        foreach (string recipient in recipients.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                        foreach (string recipient in recipients.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                         {
                             message.To.Add(MailboxAddress.Parse(recipient));
                         }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
 using System.Windows.Data;
 using BrisaRio.Core.Models.ContactDetails;
@@ -235,16 +237,97 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
             gridProgress.Visibility = Visibility.Collapsed;
         }
 
-        private void btnImport_Click(object sender, RoutedEventArgs e)
+        private async void btnImport_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.Filter = "CSV files (*.csv)|*.csv";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    ShowProgress();
 
+                    int imported = 0, skipped = 0;
+                    using (TextFieldParser parser = new TextFieldParser(openFileDialog.FileName))
+                    {
+                        parser.SetDelimiters(",");
+                        parser.HasFieldsEnclosedInQuotes = true;
+                        parser.TrimWhiteSpace = false;
+
+                        // Skip the header line
+                        if (!parser.EndOfData)
+                            parser.ReadFields();
+
+                        while (!parser.EndOfData)
+                        {
+                            string[] fields = parser.ReadFields();
+                            string Field(int index) => fields != null && index < fields.Length ? fields[index] : string.Empty;
+
+                            if (string.IsNullOrEmpty(Field(1)) || await contactDetailService.GetContactExists(Field(1), Guid.Empty))
+                            {
+                                skipped++;
+                                continue;
+                            }
+
+                            ContactDetail contactDetail = new ContactDetail();
+                            contactDetail.ContactName = Field(0);
+                            contactDetail.EmailID = Field(1);
+                            contactDetail.FullAddress = Field(2);
+                            contactDetail.MobileNo = Field(3);
+                            contactDetail.PhoneStdCode = Field(4);
+                            contactDetail.PhoneNo = Field(5);
+
+                            if ((await contactDetailService.SaveContactDetail(contactDetail)).success == true)
+                                imported++;
+                            else
+                                skipped++;
+                        }
+                    }
+
+                    await LoadContactDetails();
+
+                    HideProgress();
+
+                    MessageBox.Show(imported + " Contact(s) imported, " + skipped + " skipped.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+            }
+            catch (Exception ex)
+            {
+                HideProgress();
+                MessageBox.Show("Unable to Import." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
             try
             {
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.Filter = "CSV files (*.csv)|*.csv";
+                saveFileDialog.FileName = "Contacts.csv";
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    ShowProgress();
 
+                    // Quote a value holding a comma, a quote or a line break, its quotes doubled
+                    string CsvValue(string value)
+                    {
+                        value = value ?? string.Empty;
+                        return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
+                    }
+
+                    List<ContactDetail> contactDetails = cvContactDetail?.Cast<ContactDetail>().ToList() ?? new List<ContactDetail>();
+                    List<string> lines = new List<string> { "Contact Name,Email ID,Full Address,Mobile No,Phone STD Code,Phone No" };
+                    foreach (ContactDetail cd in contactDetails)
+                    {
+                        lines.Add(string.Join(",", new[] { cd.ContactName, cd.EmailID, cd.FullAddress, cd.MobileNo, cd.PhoneStdCode, cd.PhoneNo }.Select(CsvValue)));
+                    }
+                    File.WriteAllLines(saveFileDialog.FileName, lines);
+
+                    HideProgress();
+
+                    MessageBox.Show(contactDetails.Count + " Contact(s) exported.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
             }
             catch (Exception ex)
             {
