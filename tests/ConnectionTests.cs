@@ -23,5 +23,20 @@ namespace BrisaRio.Tests
                 await PGSQLDataAccess.SQLServerConnection("postgres");
             }
         }
+
+        [Fact]
+        public async Task RunsStoredProceduresAndReportsAFailedTransaction()
+        {
+            await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", @"CREATE OR REPLACE PROCEDURE sp_test_new_id(INOUT out_inserted_id uuid DEFAULT NULL,
+                INOUT out_success boolean DEFAULT NULL, INOUT out_message text DEFAULT NULL) LANGUAGE plpgsql
+                AS $$ BEGIN out_inserted_id := gen_random_uuid(); out_success := true; out_message := 'Saved Successfully'; END; $$;");
+            var (success, message, insertedID) = await PGSQLDataAccess.SQLExecuteStoredProcedureAsync("BrisaRio", "sp_test_new_id", null);
+            Assert.True(success);
+            Assert.Equal("Saved Successfully", message);
+            Assert.NotEqual(Guid.Empty, insertedID.Value);
+
+            // the server's own error reaches the caller, not a failed rollback's
+            await Assert.ThrowsAsync<Npgsql.PostgresException>(() => PGSQLDataAccess.SQLTransactionAsync("BrisaRio", "UPDATE no_such_table SET x = 1", null));
+        }
     }
 }

@@ -19,11 +19,14 @@ namespace BrisaRio.Tests
             Assert.False(await DatabaseFunctions.IsDatabaseExists("NoSuchBrisaRioDatabase"));
             Assert.True(await DatabaseFunctions.IsPGSQLTableSpaceExists("pg_default"));
             Assert.False(await DatabaseFunctions.IsPGSQLTableSpaceExists("NoSuchBrisaRioTS"));
-            Assert.Equal(1000, await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
+            Assert.Equal(Convert.ToInt32(BrisaRioFunctions.LatestBrisaRioDBVersion.Replace(".", "")), await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
 
-            await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "UPDATE db_version SET db_version = '0.9.0.0'");
+            // a 1.0.0.0 database, whose passwords were encrypted under a key, gets them hashed
+            await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "UPDATE db_version SET db_version = '1.0.0.0'; " +
+                "ALTER TABLE users ALTER COLUMN user_password TYPE bytea USING pgp_sym_encrypt('admin', 'YOUR_ENCRYPTION_KEY')");
             await DatabaseFunctions.ExecuteStoredProcedurePG(DatabaseFixture.UpdateScript, typeof(DatabaseTests).Assembly, "sp_update_torvador_pro_tables", "BrisaRio");
             Assert.Equal(Convert.ToInt32(BrisaRioFunctions.LatestBrisaRioDBVersion.Replace(".", "")), await BrisaRioFunctions.GetDatabaseVersion("BrisaRio"));
+            Assert.True(await UserHelper.ValidateUser("admin", "admin", false));
         }
 
         [Fact]
@@ -51,6 +54,20 @@ namespace BrisaRio.Tests
             OptionsHelper.LoginSystem = false;
             await OptionsHelper.SetOptions();
             Assert.True(OptionsHelper.LoginSystem);
+
+            // a database without the entry keeps the login page on
+            await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "DELETE FROM options WHERE option_name = 'LOGINSYSTEM'; " +
+                "INSERT INTO options (option_type, option_name, option_value) VALUES ('SYSTEM', 'DEFAULTBROWSER', 'Firefox')");
+            try
+            {
+                await OptionsHelper.SetOptions();
+                Assert.True(OptionsHelper.LoginSystem);
+                Assert.Equal("Firefox", OptionsHelper.DefaultBrowser);
+            }
+            finally
+            {
+                await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", "DELETE FROM options; INSERT INTO options (option_type, option_name, option_value) VALUES ('SYSTEM', 'LOGINSYSTEM', 'True')");
+            }
         }
 
         [Fact]
@@ -61,6 +78,8 @@ namespace BrisaRio.Tests
             Assert.Equal("2026-2027", BrisaRioFunctions.GetFinYearByYearID(LicenseDetails.YearAvailable));
             Assert.Equal(LicenseDetails.YearAvailable, BrisaRioFunctions.GetYearIDByFinYear("2026-2027"));
             Assert.Equal(0, BrisaRioFunctions.GetYearIDByFinYear("1999-2000"));
+            Assert.Equal(2026, BrisaRioFunctions.GetShortYearByYearID(LicenseDetails.YearAvailable));
+            Assert.Equal(2026, (await new BrisaRio.Core.Models.YearMasters.YearMasterService().GetYearByID(LicenseDetails.YearAvailable)).ShortYear);
             Assert.Equal("Select", BrisaRioFunctions.GetAllStates()[0].StateName);
             Assert.Single(BrisaRioFunctions.GetAllStates(), state => state.StateName == "Select");
             Assert.Equal("Maharashtra", BrisaRioFunctions.GetStateNameByITStateID(19));

@@ -20,7 +20,11 @@ namespace BrisaRio.Tests
             var (success, _, insertedID) = await userService.SaveUser(user);
             Assert.True(success);
             Guid userID = insertedID.Value;
-            Assert.Equal("first-pass", (await userService.GetUserByID(userID)).UserPassword);
+            User loaded = await userService.GetUserByID(userID);
+            Assert.NotEqual("first-pass", loaded.UserPassword);
+            loaded.Designation = "Clerk";
+            Assert.True((await userService.UpdateUser(userID, loaded)).Success);
+            Assert.True(await UserHelper.ValidateUser("asha", "first-pass", false));
             Assert.True(await userService.GetUserNameExists(null, "asha"));
             Assert.False(await userService.GetUserNameExists(userID, "asha"));
 
@@ -32,6 +36,15 @@ namespace BrisaRio.Tests
             await userService.UpdateUserPassword(userID, new User { UserPassword = "second-pass" });
             Assert.True(await UserHelper.ValidateUser("asha", "second-pass", false));
             Assert.False(await UserHelper.ValidateUser("asha", "first-pass", false));
+            Assert.Equal(Guid.Empty, await userService.GetUserIDByUserName("nobody"));
+        }
+
+        [Fact]
+        public async Task ListsAndReadsAUserSavedWithoutARole()
+        {
+            Guid userID = (await userService.SaveUser(new User { FullName = "No Role", UserName = "norole", UserPassword = "pass", UserStatus = "Active" })).InsertedID.Value;
+            Assert.Equal(Guid.Empty, (await userService.GetUserByID(userID)).UserRoleID);
+            Assert.Contains(await userService.GetUsersList(), u => u.UserID == userID);
         }
 
         [Fact]
@@ -47,8 +60,7 @@ namespace BrisaRio.Tests
             Assert.False(await userRoleService.GetUserRoleIDInUse(roleID));
             Assert.True(await userRoleService.GetUserRoleIDInUse((await userService.GetUserByID(await userService.GetUserIDByUserName("admin"))).UserRoleID));
 
-            role.UserRoleID = roleID;
-            role.RoleName = "Senior Accountant";
+            role = new UserRole { RoleName = "Senior Accountant", UserRoleStatus = "Active" };
             Assert.True((await userRoleService.UpdateUserRole(roleID, role)).success);
             Assert.Equal("Senior Accountant", (await userRoleService.GetUserRoleByID(roleID)).RoleName);
 

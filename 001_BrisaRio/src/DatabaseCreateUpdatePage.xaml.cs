@@ -188,7 +188,7 @@ namespace BrisaRio
             bool result = false;
             try
             {
-                if (await BrisaRioFunctions.GetDatabaseVersion(databaseName) < Convert.ToInt32("1.0.0.0".Replace(".", "")))
+                if (await BrisaRioFunctions.GetDatabaseVersion(databaseName) < Convert.ToInt32(BrisaRioFunctions.LatestBrisaRioDBVersion.Replace(".", "")))
                 {
                     result = false;
                 }

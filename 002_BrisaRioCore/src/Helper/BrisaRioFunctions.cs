@@ -9,7 +9,7 @@ namespace BrisaRio.Core.Helper
     {
         public const string ProductName = "BrisaRio";
         public const string DatabaseName = "BrisaRio";
-        public const string LatestBrisaRioDBVersion = "1.0.0.0";
+        public const string LatestBrisaRioDBVersion = "1.0.0.1";
         public static string GetFullYearByYearID(int yearID)
         {
             string strFullYear = string.Empty;

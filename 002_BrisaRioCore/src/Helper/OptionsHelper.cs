@@ -22,7 +22,7 @@ namespace BrisaRio.Core.Helper
 
                 if (lsOptions != null)
                 {
-                    LoginSystem = Convert.ToBoolean(lsOptions.Where(w => w?.OptionType == "SYSTEM" && w?.OptionName == "LOGINSYSTEM").Select(s => s?.OptionValue).FirstOrDefault());
+                    LoginSystem = Convert.ToBoolean(lsOptions.Where(w => w?.OptionType == "SYSTEM" && w?.OptionName == "LOGINSYSTEM").Select(s => s?.OptionValue).FirstOrDefault() ?? "True");
                     DefaultBrowser = lsOptions.Where(w => w?.OptionType == "SYSTEM" && w?.OptionName == "DEFAULTBROWSER").Select(s => s?.OptionValue).FirstOrDefault();
                     AdditionalBackupPath = lsOptions.Where(w => w?.OptionType == "GENERAL" && w?.OptionName == "ADDITIONALBACKUPPATH").Select(s => s?.OptionValue).FirstOrDefault();
                 }

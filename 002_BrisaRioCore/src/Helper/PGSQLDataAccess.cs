@@ -160,6 +160,7 @@ namespace BrisaRio.Core.Helper
             {
                 Console.WriteLine("PostgreSQL Error: " + ex.Message);
                 Console.WriteLine("Error Code: " + ex.SqlState);
+                throw;
             }
             catch (Exception)
             {
@@ -202,7 +203,7 @@ namespace BrisaRio.Core.Helper
                             addParameters.Invoke(npgsqlCommand);
                         }
 
-                        NpgsqlParameter insertedIDParam = npgsqlCommand.Parameters.Add("out_inserted_id", NpgsqlDbType.Integer);
+                        NpgsqlParameter insertedIDParam = npgsqlCommand.Parameters.Add("out_inserted_id", NpgsqlDbType.Uuid);
                         insertedIDParam.Direction = ParameterDirection.Output;
 
                         NpgsqlParameter successParam = npgsqlCommand.Parameters.Add("out_success", NpgsqlDbType.Boolean);
@@ -241,9 +242,9 @@ namespace BrisaRio.Core.Helper
         public static async Task<NpgsqlDataReader> SQLStoredProcedureExecuteReaderAsync(string databaseName, string storedProcedureName, Action<NpgsqlCommand> addParameters)
         {
             NpgsqlDataReader? npgsqlDataReader;
+            NpgsqlConnection npgsqlConnection = new NpgsqlConnection(postgresConnectionString);
             try
             {
-                NpgsqlConnection npgsqlConnection = new NpgsqlConnection(postgresConnectionString);
                 using (NpgsqlCommand npgsqlCommand = new NpgsqlCommand(storedProcedureName, npgsqlConnection))
                 {
                     await npgsqlConnection.OpenAsync();
@@ -264,6 +265,7 @@ namespace BrisaRio.Core.Helper
             }
             catch (Exception)
             {
+                await npgsqlConnection.DisposeAsync();
                 throw;
             }
             return npgsqlDataReader;
@@ -542,9 +544,9 @@ namespace BrisaRio.Core.Helper
         public static async Task<NpgsqlDataReader> SQLExecuteReaderAsync(string databaseName, string commandText, Action<NpgsqlCommand> addParameters)
         {
             NpgsqlDataReader npgsqlDataReader;
+            NpgsqlConnection npgsqlConnection = new NpgsqlConnection(postgresConnectionString);
             try
             {
-                NpgsqlConnection npgsqlConnection = new NpgsqlConnection(postgresConnectionString);
                 using (NpgsqlCommand npgsqlCommand = new NpgsqlCommand(commandText, npgsqlConnection))
                 {
                     await npgsqlConnection.OpenAsync();
@@ -565,6 +567,7 @@ namespace BrisaRio.Core.Helper
             }
             catch (Exception)
             {
+                await npgsqlConnection.DisposeAsync();
                 throw;
             }
             return npgsqlDataReader;
@@ -602,7 +605,8 @@ namespace BrisaRio.Core.Helper
             }
             catch (Exception)
             {
-                if (npgsqlTransaction is not null)
+                // the connection's using block has already rolled back an uncommitted transaction on closing
+                if (npgsqlTransaction?.Connection is not null)
                 {
                     await npgsqlTransaction.RollbackAsync();
                 }
@@ -711,10 +715,6 @@ namespace BrisaRio.Core.Helper
                     {
                         await npgsqlConnection.ChangeDatabaseAsync(databaseName);
                     }
-                    if (!string.IsNullOrEmpty(databaseName))
-                    {
-                       throw new NotSupportedException("PostgreSQL connections do not support changing databases dynamically. Use separate connections for each database.");
-                    }
                     // Create a new NpgsqlCommand for the stored procedure
                     using (NpgsqlCommand command = new NpgsqlCommand(storedProcedureName, npgsqlConnection))
                     {
@@ -767,6 +767,7 @@ namespace BrisaRio.Core.Helper
                     }
                     if (ignoreColumns != null)
                     {
+                        dataTable = dataTable.Copy();
                         foreach (var colName in ignoreColumns)
                         {
                             if (dataTable.Columns.Contains(colName)) dataTable.Columns.Remove(colName);

@@ -38,9 +38,10 @@ namespace BrisaRio.Core.Helper
             {
                 if (registryKey != null && subKey != null && keyName != null)
                 {
-                    RegistryKey regKeyAppRoot = registryKey.OpenSubKey(subKey, true);
-                    regKeyAppRoot = registryKey.CreateSubKey(subKey);
-                    regKeyAppRoot.SetValue(keyName, value, registryValueKind);
+                    using (RegistryKey regKeyAppRoot = registryKey.CreateSubKey(subKey))
+                    {
+                        regKeyAppRoot.SetValue(keyName, value, registryValueKind);
+                    }
                 }
             }
             catch (Exception)

@@ -52,7 +52,7 @@ namespace BrisaRio.Core.Helper
             {
                 result = System.Convert.ToBoolean(await PGSQLDataAccess.SQLExecuteScalarAsync(
                     BrisaRioFunctions.DatabaseName, "SELECT Case Count(id) When 0 then 'False' Else 'True' END FROM Users " +
-                    "Where user_name=@user_name and CAST(pgp_sym_decrypt(user_password::bytea, 'YOUR_ENCRYPTION_KEY') AS varchar) = @user_password and user_status=@user_status",
+                    "Where user_name=@user_name and user_password = crypt(@user_password, user_password) and user_status=@user_status",
                     CM =>
                     {
                         CM.Parameters.AddWithValue("user_name", userName);

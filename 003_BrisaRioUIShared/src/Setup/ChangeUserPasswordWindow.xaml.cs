@@ -27,7 +27,7 @@ namespace BrisaRio.UI.Shared.Setup
             txtOldPassword.Focus();
         }
 
-        private bool ValidateFields()
+        private async System.Threading.Tasks.Task<bool> ValidateFields()
         {
             try
             {
@@ -57,7 +57,7 @@ namespace BrisaRio.UI.Shared.Setup
 
                 if (!string.IsNullOrEmpty(txtOldPassword.Password))
                 {
-                    if (txtOldPassword.Password != UserHelper.UserPassword)
+                    if (!await UserHelper.ValidateUser(txtUserName.Text, txtOldPassword.Password, false))
                     {
                         message += "* Old password is invalid";
                         txtOldPassword.BorderBrush = Brushes.Red;
@@ -121,7 +121,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                if (ValidateFields())
+                if (await ValidateFields())
                 {
                     User user = new User();
                     user.UserID = userID;

@@ -8,7 +8,8 @@ using BrisaRio.UI.Shared.Mail;
 namespace BrisaRio.UI.Shared.Setup
 {
     /// <summary>
-    /// Mails a user's password to the email id saved for that user, through the first saved mail account.
+    /// Mails a user a new password, to the email id saved for that user through the first saved mail account, then saves it
+    /// (passwords are kept as hashes, so the old one cannot be sent).
     /// </summary>
     public partial class ForgotUserPasswordWindow : Window
     {
@@ -48,13 +49,15 @@ namespace BrisaRio.UI.Shared.Setup
                 ShowProgress(true);
                 MailAccount mailAccount = await mailAccountService.GetMailAccountByID(firstMailAccount.MailAccountID);
                 User user = await userService.GetUserByID(await userService.GetUserIDByUserName(userName));
+                string newPassword = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(9));
 
                 await ComposeMailPage.SendMail(mailAccount, emailID, "TorvaDor Password", "Dear " + user.FullName + ",",
-                    "Your TorvaDor password for the user name " + user.UserName + " is: " + user.UserPassword,
+                    "Your new TorvaDor password for the user name " + user.UserName + " is: " + newPassword + Environment.NewLine + "Please change it after you log in.",
                     ComposeMailPage.MailFooterToText(await mailAccountService.GetMailFooterText(mailAccount.MailAccountID)), Enumerable.Empty<string>());
+                await userService.UpdateUserPassword(user.UserID, new User { UserPassword = newPassword });
 
                 ShowProgress(false);
-                MessageBox.Show("Your password has been mailed to " + emailID + ".", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("A new password has been mailed to " + emailID + ".", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
                 Close();
             }
             catch (Exception ex)

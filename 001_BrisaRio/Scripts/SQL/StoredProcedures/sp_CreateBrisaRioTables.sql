@@ -52,7 +52,7 @@ BEGIN
         city varchar(100),
         pin_code varchar(10),
         user_name varchar(100) NOT NULL UNIQUE,
-        user_password bytea,
+        user_password text, -- a salted hash: crypt(password, gen_salt('bf'))
         contact_person varchar(200),
         designation varchar(100),
         mobile_no varchar(20),
@@ -176,14 +176,14 @@ BEGIN
 
     -- Seed
     INSERT INTO db_version (db_version)
-    SELECT '1.0.0.0' WHERE NOT EXISTS (SELECT 1 FROM db_version);
+    SELECT '1.0.0.1' WHERE NOT EXISTS (SELECT 1 FROM db_version);
 
     INSERT INTO user_roles (role_name, role_description, is_system_defined, user_role_status)
     SELECT 'Administrator', 'Administrator', true, 'Active'
     WHERE NOT EXISTS (SELECT 1 FROM user_roles WHERE role_name = 'Administrator');
 
     INSERT INTO users (user_role_id, full_name, user_name, user_password, is_system_defined, created_date, user_status)
-    SELECT user_role_id, 'Administrator', 'admin', pgp_sym_encrypt('admin', 'YOUR_ENCRYPTION_KEY'), true, now(), 'Active'
+    SELECT user_role_id, 'Administrator', 'admin', crypt('admin', gen_salt('bf')), true, now(), 'Active'
     FROM user_roles
     WHERE role_name = 'Administrator' AND NOT EXISTS (SELECT 1 FROM users WHERE user_name = 'admin');
 

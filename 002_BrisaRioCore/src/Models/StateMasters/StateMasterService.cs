@@ -44,7 +44,7 @@ namespace BrisaRio.Core.Models.StateMasters
                     StateMaster stateMaster = new StateMaster();
                     stateMaster.ID = 0;
                     stateMaster.StateName = "Select";
-                    stateMasters?.Add(stateMaster);
+                    stateMasters?.Insert(0, stateMaster);
                 }
             }
             catch (Exception)

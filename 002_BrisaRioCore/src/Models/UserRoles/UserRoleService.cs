@@ -86,7 +86,7 @@ namespace BrisaRio.Core.Models.UserRoles
 
                 var rowsAffected = await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", query, CM =>
                 {
-                    CM.Parameters.AddWithValue("user_role_id", userRole.UserRoleID);
+                    CM.Parameters.AddWithValue("user_role_id", userRoleID);
                     CM.Parameters.AddWithValue("role_name", userRole.RoleName);
                     CM.Parameters.AddWithValue("role_description", userRole.RoleDescription != null && !string.IsNullOrEmpty(userRole.RoleDescription) ? userRole.RoleDescription : DBNull.Value);
                 });

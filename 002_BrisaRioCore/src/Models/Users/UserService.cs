@@ -55,7 +55,7 @@ namespace BrisaRio.Core.Models.Users
                                 @city,
                                 @pin_code,
                                 @user_name,
-                                pgp_sym_encrypt(@user_password::TEXT, 'YOUR_ENCRYPTION_KEY'),
+                                crypt(@user_password::TEXT, gen_salt('bf')),
                                 @contact_person,
                                 @designation,
                                 @mobile_no,
@@ -128,7 +128,8 @@ namespace BrisaRio.Core.Models.Users
                         UPDATE users
                         SET user_role_id     = @user_role_id,
                             user_name        = @user_name,
-                            user_password    = pgp_sym_encrypt(@user_password::TEXT, 'YOUR_ENCRYPTION_KEY'),
+                            -- a password left as GetUserByID read it (its hash) stays; another one is hashed anew
+                            user_password    = CASE WHEN user_password = @user_password THEN user_password ELSE crypt(@user_password::TEXT, gen_salt('bf')) END,
                             full_name        = @full_name,
                             building_flat_no = @building_flat_no,
                             floor_no         = @floor_no,
@@ -191,7 +192,7 @@ namespace BrisaRio.Core.Models.Users
                 {
                     string query = string.Empty;
 
-                    query = "Update users Set user_password=pgp_sym_encrypt(@user_password::TEXT, 'YOUR_ENCRYPTION_KEY') Where user_id=@user_id";
+                    query = "Update users Set user_password=crypt(@user_password::TEXT, gen_salt('bf')) Where user_id=@user_id";
 
                     await PGSQLDataAccess.SQLExecuteNonQueryAsync("BrisaRio", query, delegate (Npgsql.NpgsqlCommand CM)
                     {
@@ -286,7 +287,7 @@ namespace BrisaRio.Core.Models.Users
                             user.ID = Convert.ToInt32(sdr["id"]);
                             user.UserID = (Guid)sdr["user_id"];
                             user.SrNo = Convert.ToInt32(sdr["sr_no"]);
-                            user.UserRoleID = (Guid)sdr["user_role_id"];
+                            user.UserRoleID = sdr["user_role_id"] != DBNull.Value ? (Guid)sdr["user_role_id"] : Guid.Empty;
                             user.FullName = Convert.ToString(sdr["full_name"]);
                             user.BuildingFlatNo = Convert.ToString(sdr["building_flat_no"]);
                             user.FloorNo = Convert.ToString(sdr["floor_no"]);
@@ -350,7 +351,7 @@ namespace BrisaRio.Core.Models.Users
                             users.city,
                             users.pin_code,
                             users.user_name,
-                            pgp_sym_decrypt(user_password, 'YOUR_ENCRYPTION_KEY')::text AS user_password,
+                            users.user_password,
                             users.contact_person,
                             users.designation,
                             users.mobile_no,
@@ -377,7 +378,7 @@ namespace BrisaRio.Core.Models.Users
                             user.ID = Convert.ToInt32(sdr["id"]);
                             user.UserID = (Guid)sdr["user_id"];
                             user.SrNo = Convert.ToInt32(sdr["sr_no"]);
-                            user.UserRoleID = (Guid)sdr["user_role_id"];
+                            user.UserRoleID = sdr["user_role_id"] != DBNull.Value ? (Guid)sdr["user_role_id"] : Guid.Empty;
                             user.FullName = Convert.ToString(sdr["full_name"]);
                             user.BuildingFlatNo = Convert.ToString(sdr["building_flat_no"]);
                             user.FloorNo = Convert.ToString(sdr["floor_no"]);
@@ -444,11 +445,11 @@ namespace BrisaRio.Core.Models.Users
 
                 query = "Select user_id from users Where user_name=@user_name and user_status=@user_status";
 
-                result = (Guid)await PGSQLDataAccess.SQLExecuteScalarAsync("BrisaRio", query, delegate (Npgsql.NpgsqlCommand CM)
+                result = await PGSQLDataAccess.SQLExecuteScalarAsync("BrisaRio", query, delegate (Npgsql.NpgsqlCommand CM)
                 {
                     CM.Parameters.AddWithValue("user_name", userName);
                     CM.Parameters.AddWithValue("user_status", "Active");
-                });
+                }) is Guid userID ? userID : Guid.Empty;
 
             }
             catch (Exception)

@@ -45,6 +45,7 @@ public class YearMasterService : IYearMasterService
                     while (sdr.Read())
                     {
                         yearMaster.ID = Convert.ToInt32(sdr["ID"]);
+                        yearMaster.ShortYear = Convert.ToInt32(sdr["short_year"]);
                         yearMaster.FinancialYear = Convert.ToString(sdr["financial_year"]);
                         yearMaster.AssessmentYear = Convert.ToString(sdr["assessment_year"]);
                     }
@@ -85,6 +86,7 @@ public class YearMasterService : IYearMasterService
                         YearMaster yearMaster = new YearMaster();
 
                         yearMaster.ID = Convert.ToInt32(sdr["id"]);
+                        yearMaster.ShortYear = Convert.ToInt32(sdr["short_year"]);
                         yearMaster.FinancialYear = Convert.ToString(sdr["financial_year"]);
                         yearMaster.AssessmentYear = Convert.ToString(sdr["assessment_year"]);
                         yearMasters.Add(yearMaster);

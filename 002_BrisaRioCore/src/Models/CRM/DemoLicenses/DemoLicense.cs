@@ -77,14 +77,14 @@ namespace BrisaRio.Core.Models.CRM.DemoLicenses
         /// </summary>
         [Required(ErrorMessage = "Created Date is required")]
         [DataType(DataType.DateTime)]
-        [DisplayFormat(DataFormatString = "{0:dd/MM/yyyy hh:mm:ss}", ApplyFormatInEditMode = true)]
+        [DisplayFormat(DataFormatString = "{0:dd/MM/yyyy hh:mm:ss tt}", ApplyFormatInEditMode = true)]
         public DateTime CreatedDate { get; set; }
 
         /// <summary>
         /// Gets or sets the updated date.
         /// </summary>
         [DataType(DataType.DateTime)]
-        [DisplayFormat(DataFormatString = "{0:dd/MM/yyyy hh:mm:ss}", ApplyFormatInEditMode = true)]
+        [DisplayFormat(DataFormatString = "{0:dd/MM/yyyy hh:mm:ss tt}", ApplyFormatInEditMode = true)]
         public DateTime? UpdatedDate { get; set; }
 
         /// <summary>
