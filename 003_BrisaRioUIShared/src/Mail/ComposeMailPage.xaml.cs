@@ -184,7 +184,18 @@ namespace BrisaRio.UI.Shared.Mail
                 sentMail.MailFooter = footer;
                 sentMail.MailAttachments = string.Join(AttachmentSeparator, attachments);
                 sentMail.MailSentDate = DateTime.Now;
-                await sentMailService.SaveSentMail(sentMail);
+                try
+                {
+                    await sentMailService.SaveSentMail(sentMail);
+                }
+                catch (Exception ex)
+                {
+                    // the mail has gone: say so, and leave the page so that it is not sent twice
+                    HideProgress();
+                    MessageBox.Show("Mail sent, but it could not be saved in Sent Mails." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    btnClose_Click(sender, e);
+                    return;
+                }
 
                 HideProgress();
                 MessageBox.Show("Mail sent successfully.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);

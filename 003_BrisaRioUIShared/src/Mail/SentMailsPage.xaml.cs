@@ -108,6 +108,11 @@ namespace BrisaRio.UI.Shared.Mail
         {
             try
             {
+                if (dgSentMails.SelectedItem == null)
+                {
+                    MessageBox.Show("Please select Mail from the list and try again.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                    return;
+                }
                 SentMail? selectedSentMail = new SentMail();
                 selectedSentMail = (SentMail?)dgSentMails.SelectedItem;
                 Guid sendMailID = Guid.Empty;

@@ -256,7 +256,7 @@ namespace BrisaRio.UI.Shared.Setup
                 {
                     User user = new User();
                     user.UserID = userID;
-                    user.UserRoleID = (Guid)cmbUserRole.SelectedValue;
+                    user.UserRoleID = cmbUserRole.SelectedValue as Guid? ?? Guid.Empty;
                     user.UserName = txtUserName.Text.Trim();
                     user.UserPassword = txtPassword.Password.Trim();
                     user.FullName = txtFullName.Text.Trim();
@@ -297,8 +297,8 @@ namespace BrisaRio.UI.Shared.Setup
                         HideProgress();
                         MessageBox.Show(message, "BrisaRio", MessageBoxButton.OK, success == true ? MessageBoxImage.Information : MessageBoxImage.Warning);
                     }
-                    if (isSaveNew == true) { ResetFields(); }
-                    if (isSaveClose == true) { NavigationService.GoBack(); }
+                    if (isSaveNew == true && success == true) { ResetFields(); }
+                    if (isSaveClose == true && success == true) { NavigationService.GoBack(); }
                 }
             }
             catch (Exception)

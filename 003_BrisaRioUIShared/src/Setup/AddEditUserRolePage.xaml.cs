@@ -68,7 +68,7 @@ namespace BrisaRio.UI.Shared.Setup
                     dtErrorReport.Columns.Add("ErrorDescription");
                     dtErrorReport.Columns.Add("ErrorType");
                 }
-                if (string.IsNullOrEmpty(txtRoleName.Text))
+                if (string.IsNullOrWhiteSpace(txtRoleName.Text))
                 {
                     lblRoleNameVM.Text = "Enter Role Name";
                     lblRoleNameVM.Visibility = Visibility.Visible;
@@ -78,10 +78,10 @@ namespace BrisaRio.UI.Shared.Setup
                 {
                     lblRoleNameVM.Visibility = Visibility.Collapsed;
                 }
-                if (!string.IsNullOrEmpty(txtRoleName.Text))
+                if (!string.IsNullOrWhiteSpace(txtRoleName.Text))
                 {
                     //Check whether User Role exists
-                    if (await userRoleService.GetUserRoleNameExists(userRoleID, txtRoleName.Text))
+                    if (await userRoleService.GetUserRoleNameExists(userRoleID, txtRoleName.Text.Trim()))
                     {
                         lblRoleNameVM.Text = "User Role already exists";
                         lblRoleNameVM.Visibility = Visibility.Visible;
@@ -155,7 +155,7 @@ namespace BrisaRio.UI.Shared.Setup
                         HideProgress();
                         MessageBox.Show(message, "BrisaRio", MessageBoxButton.OK, success is true ? MessageBoxImage.Information : MessageBoxImage.Warning);
                     }
-                    if (isSaveClose)
+                    if (isSaveClose && success is true)
                     {
                         this.NavigationService.GoBack();
                     }

@@ -214,7 +214,7 @@ namespace BrisaRio.UI.Shared.Setup
                         mailAccount.AccountName = this.txtAccountName.Text.Trim();
                         mailAccount.MailProvider = this.cmbMailProvider.Text.Trim();
                         mailAccount.EmailID = this.txtEmailID.Text.Trim();
-                        mailAccount.MailPassword = this.txtPassword.Password.Trim();
+                        mailAccount.MailPassword = this.txtPassword.Password;
                         mailAccount.OutgoingMailServer = this.txtOutgoingMailServer.Text.Trim();
                         mailAccount.IncomingMailServer = this.txtIncomingMailServer.Text.Trim();
                         mailAccount.OutgoingMailPort = Convert.ToInt32(this.txtOutgoingMailPort.Text.Trim());
@@ -319,7 +319,7 @@ namespace BrisaRio.UI.Shared.Setup
 
                 this.txtOutgoingMailServer.Text = "smtp.rediffmail.com";
                 this.txtOutgoingMailPort.Text = "587";
-                this.chkOutgoingMailSSL.IsChecked = true;
+                this.chkOutgoingMailSSL.IsChecked = false;
             }
             else if (this.cmbMailProvider.SelectedIndex.Equals(2))
             {
@@ -430,19 +430,20 @@ namespace BrisaRio.UI.Shared.Setup
         {
             if (!string.IsNullOrEmpty(this.txtEmailID.Text))
             {
-                if (this.txtEmailID.Text.Contains("gmail"))
+                string domain = this.txtEmailID.Text.Substring(this.txtEmailID.Text.IndexOf('@') + 1);
+                if (domain.Contains("gmail"))
                 {
                     this.cmbMailProvider.SelectedIndex = 0;
                 }
-                else if (this.txtEmailID.Text.Contains("rediffmail"))
+                else if (domain.Contains("rediffmail"))
                 {
                     this.cmbMailProvider.SelectedIndex = 1;
                 }
-                else if (this.txtEmailID.Text.Contains("yahoo"))
+                else if (domain.Contains("yahoo"))
                 {
                     this.cmbMailProvider.SelectedIndex = 2;
                 }
-                else if (this.txtEmailID.Text.Contains("hotmail") || this.txtEmailID.Text.Contains("live"))
+                else if (domain.Contains("hotmail") || domain.Contains("live"))
                 {
                     this.cmbMailProvider.SelectedIndex = 3;
                 }
@@ -451,6 +452,11 @@ namespace BrisaRio.UI.Shared.Setup
                     this.cmbMailProvider.SelectedIndex = 4;
                 }
             }
+        }
+
+        private void SettingsChanged(object sender, RoutedEventArgs e)
+        {
+            isSettingsTested = false;
         }
 
         private void ShowProgress()
@@ -513,6 +519,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
+                SettingsChanged(sender, e);
                 if (!string.IsNullOrEmpty(this.txtEmailID.Text))
                 {
                     string emailId = this.txtEmailID.Text;

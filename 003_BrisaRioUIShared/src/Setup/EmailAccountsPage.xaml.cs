@@ -48,7 +48,7 @@ namespace BrisaRio.UI.Shared.Setup
                 lsMailAccounts = await mailAccountService.GetMailAccounts();
                 cvMailAccounts = CollectionViewSource.GetDefaultView(lsMailAccounts);
                 dgMailAccounts.DataContext = cvMailAccounts;
-                SetSerialNo();
+                FilterSortDataGrid();
             }
             catch (Exception)
             {
@@ -66,9 +66,10 @@ namespace BrisaRio.UI.Shared.Setup
 
                 await LoadMailAccounts();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                HideProgress();
+                MessageBox.Show("Unable to process." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -106,6 +107,11 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
+                if (dgMailAccounts.SelectedItem == null)
+                {
+                    MessageBox.Show("Please select Mail Account from the list and try again.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
+                    return;
+                }
                 if (MessageBox.Show("Are you sure you want to delete selected record(s).", "TorvaDor GST", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
                     MailAccount selectedMailAccount = new MailAccount();
@@ -123,6 +129,7 @@ namespace BrisaRio.UI.Shared.Setup
             }
             catch (Exception ex)
             {
+                HideProgress();
                 MessageBox.Show("Unable to Delete Record." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

@@ -191,15 +191,15 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
                     if (showMessage == true)
                     {
                         HideProgress();
-                        MessageBox.Show("Saved Successfully.", "BrisaRio", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(message, "BrisaRio", MessageBoxButton.OK, success == true ? MessageBoxImage.Information : MessageBoxImage.Warning);
                     }
 
-                    if (isSaveNew == true)
+                    if (isSaveNew == true && success == true)
                     {
                         ResetFields();
                     }
 
-                    if (isSaveClose == true)
+                    if (isSaveClose == true && success == true)
                     {
                         this.DialogResult = true;
                     }
