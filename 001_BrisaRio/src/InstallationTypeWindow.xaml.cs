@@ -31,7 +31,7 @@ namespace BrisaRio
                 rdoInstallationTypeClient.IsChecked = true;
         }
 
-        private void WriteRegistryUAC(string subKey, string keyName, string value)
+        private bool WriteRegistryUAC(string subKey, string keyName, string value)
         {
             try
             {
@@ -45,11 +45,13 @@ namespace BrisaRio
                 proc.StartInfo = start;
                 proc.Start();
                 proc.WaitForExit();
+                return proc.ExitCode == 0;
             }
             catch (Exception ex)
             {
                 SerilogService.Error("An error occurred", ex);
                 MessageBox.Show("Unable to process." + Environment.NewLine + "Error is: " + ex.Message, "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
@@ -59,15 +61,19 @@ namespace BrisaRio
             {
                 if (rdoInstallationTypeServer.IsChecked == true)
                 {
-                    WriteRegistryUAC(@"SOFTWARE\SolriRa\TorvaDor", "InstallationType", "Server");
-                    Process.Start("BrisaRio.exe");
-                    Process.GetCurrentProcess().Kill();
+                    if (WriteRegistryUAC(@"SOFTWARE\SolriRa\TorvaDor", "InstallationType", "Server"))
+                    {
+                        Process.Start("BrisaRio.exe");
+                        Process.GetCurrentProcess().Kill();
+                    }
                 }
                 else if (rdoInstallationTypeClient.IsChecked == true)
                 {
-                    WriteRegistryUAC(@"SOFTWARE\SolriRa\TorvaDor", "InstallationType", "Client");
-                    Process.Start("BrisaRio.exe");
-                    Process.GetCurrentProcess().Kill();
+                    if (WriteRegistryUAC(@"SOFTWARE\SolriRa\TorvaDor", "InstallationType", "Client"))
+                    {
+                        Process.Start("BrisaRio.exe");
+                        Process.GetCurrentProcess().Kill();
+                    }
                 }
                 else
                     MessageBox.Show("Please select Installation Type", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Warning);

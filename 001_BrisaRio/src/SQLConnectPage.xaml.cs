@@ -140,7 +140,7 @@ namespace BrisaRio
                 if (AppSettings.InstallationType == "Client")
                 {
                     lblChangeServerName.Visibility = Visibility.Visible;
-                    if (AppSettings.DatabaseConnectionType != null && AppSettings.DatabaseConnectionType.Equals("Virtual Server/VPN"))
+                    if (AppSettings.DatabaseConnectionType != null && AppSettings.DatabaseConnectionType.Equals("Virtual Server/VPN") && string.IsNullOrWhiteSpace(AppSettings.SQLServerName))
                     {
                         MessageBox.Show("Please enter correct server name or change Database Connection Type", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
