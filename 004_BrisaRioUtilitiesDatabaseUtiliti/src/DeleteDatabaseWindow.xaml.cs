@@ -73,9 +73,9 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
                 return result != null && result.ToString() == "1";
             }
-            catch
+            catch (Exception)
             {
-                return false;
+                throw;
             }
         }
 
@@ -124,7 +124,11 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
                 // ================= PROGRESS HIDE =================
                 HideProgress();
-                MessageBox.Show("Process completed Successfully.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Information);
+                int failed = selectedDbs.Count(x => x.DatabaseStatus == "Failed");
+                if (failed > 0)
+                    MessageBox.Show(failed + " of " + selectedDbs.Count + " database(s) could not be deleted.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Warning);
+                else
+                    MessageBox.Show("Process completed Successfully.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
             {

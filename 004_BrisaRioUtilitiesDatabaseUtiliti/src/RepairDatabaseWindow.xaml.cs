@@ -62,7 +62,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
                 object result = await PGSQLDataAccess.SQLExecuteScalarAsync("postgres", query, cmd => cmd.Parameters.AddWithValue("dbName", dbName));
                 return result != null && result.ToString() == "1";
             }
-            catch { return false; }
+            catch (Exception) { throw; }
         }
 
         private async void btnRepair_Click(object sender, RoutedEventArgs e)
@@ -94,7 +94,11 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
                 dgDeleteDatabase.Items.Refresh();
                 HideProgress();
-                MessageBox.Show("Process completed Successfully.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Information);
+                int failed = selectedDbs.Count(x => x.DatabaseStatus == "Repair Failed");
+                if (failed > 0)
+                    MessageBox.Show(failed + " of " + selectedDbs.Count + " database(s) could not be repaired.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Warning);
+                else
+                    MessageBox.Show("Process completed Successfully.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
             {
@@ -121,7 +125,11 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
                 return true;
             }
-            catch { return false; }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Unable to repair database " + dbName + ": " + (ex.InnerException ?? ex).Message, "TorvaDor Pro Utilities", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
         }
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
