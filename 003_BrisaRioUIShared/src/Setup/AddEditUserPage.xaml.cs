@@ -258,7 +258,7 @@ namespace BrisaRio.UI.Shared.Setup
                     user.UserID = userID;
                     user.UserRoleID = cmbUserRole.SelectedValue as Guid? ?? Guid.Empty;
                     user.UserName = txtUserName.Text.Trim();
-                    user.UserPassword = txtPassword.Password.Trim();
+                    user.UserPassword = txtPassword.Password;
                     user.FullName = txtFullName.Text.Trim();
                     user.BuildingFlatNo = txtBuildingFlatNo.Text.Trim();
                     user.FloorNo = txtFloorNo.Text.Trim();
