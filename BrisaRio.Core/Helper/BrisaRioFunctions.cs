@@ -94,7 +94,6 @@ namespace BrisaRio.Core.Helper
             {
                 if (TorvaDorMasterTables.YearMaster != null)
                 {
-                    intYearID = 0;
                     intYearID = TorvaDorMasterTables.YearMaster.AsEnumerable().Where(p => p.FinancialYear == finYear)
                                                                             .Select(p => p.ID).FirstOrDefault();
                 }
@@ -110,7 +109,6 @@ namespace BrisaRio.Core.Helper
             {
                 if (TorvaDorMasterTables.YearMaster != null)
                 {
-                    strFinYear = "";
                     strFinYear = TorvaDorMasterTables.YearMaster.AsEnumerable().Where(p => p.ID == yearID)
                                                                             .Select(p => p.FinancialYear).FirstOrDefault();
                 }
@@ -126,7 +124,6 @@ namespace BrisaRio.Core.Helper
             {
                 if (TorvaDorMasterTables.YearMaster != null)
                 {
-                    strAssessmentYear = "";
                     strAssessmentYear = TorvaDorMasterTables.YearMaster.AsEnumerable().Where(p => p.ID == yearID)
                                                                             .Select(p => p.AssessmentYear).FirstOrDefault();
                 }
@@ -150,8 +147,7 @@ namespace BrisaRio.Core.Helper
                         string firstPart = parts[0];
                         string lastTwoDigits = parts[1].Substring(2);
                         // Combine them to get "2022-23"
-                        string result = firstPart + "-" + lastTwoDigits;
-                        strShortYear = result;
+                        strShortYear = firstPart + "-" + lastTwoDigits;
                     }
                 }
             }
@@ -175,8 +171,7 @@ namespace BrisaRio.Core.Helper
                         string firstPart = parts[0];
                         string lastTwoDigit = parts[1];
                         // Combine them to get "2022-2023"
-                        string result = firstPart + "-" + firstPart.Substring(0,2) + lastTwoDigit;
-                        strFullYear = result;
+                        strFullYear = firstPart + "-" + firstPart.Substring(0,2) + lastTwoDigit;
                     }
                 }
             }
@@ -192,7 +187,6 @@ namespace BrisaRio.Core.Helper
             {
                 if (TorvaDorMasterTables.StateMaster != null)
                 {
-                    strStateName = "";
                     strStateName = TorvaDorMasterTables.StateMaster.AsEnumerable().Where(p => p.ID == itStateID)
                                                                             .Select(p => p.StateName).FirstOrDefault();
                 }
@@ -206,8 +200,7 @@ namespace BrisaRio.Core.Helper
             int intDbVersion = 0;
             try
             {
-                string strQry = string.Empty;
-                strQry = "Select REPLACE(db_version,'.','') from db_version";
+                string strQry = "Select REPLACE(db_version,'.','') from db_version";
                 intDbVersion = System.Convert.ToInt32(await PGSQLDataAccess.SQLExecuteScalarAsync(databaseName, strQry));
             }
             catch (System.Exception) { throw; }

@@ -25,8 +25,7 @@ namespace BrisaRio.Core.Helper
         {
             try
             {
-                User user = new User();
-                user = await userService.GetUserByID(userID);
+                User user = await userService.GetUserByID(userID);
                 if (user != null)
                 {
                     UserHelper.ID = user.ID;
@@ -36,7 +35,7 @@ namespace BrisaRio.Core.Helper
                     UserHelper.UserName = user.UserName;
                     UserHelper.UserPassword = user.UserPassword;
                     UserHelper.ContactPerson = user.ContactPerson;
-                    UserHelper.IsAdmin = user.UserRole?.ToLower() == "administrator" ? true : false;
+                    UserHelper.IsAdmin = user.UserRole?.ToLower() == "administrator";
                     UserHelper.IsSystemDefined = user.IsSystemDefined;
                     UserHelper.CreatedDate = user.CreatedDate;
                     UserHelper.UserStatus = user.UserStatus;
@@ -62,8 +61,7 @@ namespace BrisaRio.Core.Helper
 
                 if (result && setUserInfo)
                 {
-                    System.Guid userID = System.Guid.Empty;
-                    userID = (System.Guid)await PGSQLDataAccess.SQLExecuteScalarAsync(BrisaRioFunctions.DatabaseName,
+                    System.Guid userID = (System.Guid)await PGSQLDataAccess.SQLExecuteScalarAsync(BrisaRioFunctions.DatabaseName,
                         "Select user_id from users Where user_name=@user_name",
                         CM =>
                         {

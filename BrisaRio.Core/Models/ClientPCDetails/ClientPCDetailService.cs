@@ -80,16 +80,16 @@ namespace BrisaRio.Core.Models.ClientPCDetails
                     {
                         while (sdr.Read())
                         {
-                            var dt = new ClientPCDetail();
+                            var clientPCDetail = new ClientPCDetail();
 
-                            dt.ID = Convert.ToInt32(sdr["id"]);
-                            dt.ClientPCDetailID = (Guid)sdr["client_pc_detail_id"];
-                            dt.ClientPCName = Convert.ToString(sdr["client_pc_name"]) ?? string.Empty;
-                            dt.ClientPCMacID = Convert.ToString(sdr["client_pc_mac_id"]) ?? string.Empty;
-                            dt.ClientPCIP = Convert.ToString(sdr["client_pc_ip"]) ?? string.Empty;
-                            dt.EntryDate = sdr["entry_date"] != DBNull.Value ? Convert.ToDateTime(sdr["entry_date"]) : null;
+                            clientPCDetail.ID = Convert.ToInt32(sdr["id"]);
+                            clientPCDetail.ClientPCDetailID = (Guid)sdr["client_pc_detail_id"];
+                            clientPCDetail.ClientPCName = Convert.ToString(sdr["client_pc_name"]) ?? string.Empty;
+                            clientPCDetail.ClientPCMacID = Convert.ToString(sdr["client_pc_mac_id"]) ?? string.Empty;
+                            clientPCDetail.ClientPCIP = Convert.ToString(sdr["client_pc_ip"]) ?? string.Empty;
+                            clientPCDetail.EntryDate = sdr["entry_date"] != DBNull.Value ? Convert.ToDateTime(sdr["entry_date"]) : null;
 
-                            clientPCDetails.Add(dt);
+                            clientPCDetails.Add(clientPCDetail);
                         }
                     }
                     else
