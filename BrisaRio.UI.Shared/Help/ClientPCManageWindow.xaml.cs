@@ -63,8 +63,7 @@ namespace BrisaRio.UI.Shared.Help
         {
             try
             {
-                ClientPCDetail? selectedClientPCDetail = new ClientPCDetail();
-                selectedClientPCDetail = (ClientPCDetail?)dgClientPC.SelectedItem;
+                ClientPCDetail? selectedClientPCDetail = (ClientPCDetail?)dgClientPC.SelectedItem;
                 Guid clientPCDetailID = Guid.Empty;
                 string clientPCName = string.Empty;
 

@@ -113,8 +113,7 @@ namespace BrisaRio.UI.Shared.Mail
                     MessageBox.Show("Please select Mail from the list and try again.", "TorvaDor", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
-                SentMail? selectedSentMail = new SentMail();
-                selectedSentMail = (SentMail?)dgSentMails.SelectedItem;
+                SentMail? selectedSentMail = (SentMail?)dgSentMails.SelectedItem;
                 Guid sendMailID = Guid.Empty;
                 sendMailID = selectedSentMail.SentMailID;
 
@@ -125,8 +124,7 @@ namespace BrisaRio.UI.Shared.Mail
                 string footer = string.Empty;
                 string attachments = string.Empty;
 
-                SentMail? sentMail = new SentMail();
-                sentMail = await sentMailService.GetSentMailByID(sendMailID);
+                SentMail? sentMail = await sentMailService.GetSentMailByID(sendMailID);
 
                 if (sentMail != null)
                 {
@@ -162,8 +160,7 @@ namespace BrisaRio.UI.Shared.Mail
                 {
                     try
                     {
-                        SentMail? selectedSentMail = new SentMail();
-                        selectedSentMail = (SentMail?)dgSentMails.SelectedItem;
+                        SentMail? selectedSentMail = (SentMail?)dgSentMails.SelectedItem;
                         Guid sentMailID = selectedSentMail.SentMailID;
 
                         await sentMailService.DeleteSentMail(sentMailID);

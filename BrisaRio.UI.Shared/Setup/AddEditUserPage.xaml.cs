@@ -67,8 +67,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                ObservableCollection<StateMaster> stateList = new ObservableCollection<StateMaster>();
-                stateList = new ObservableCollection<StateMaster>(BrisaRioFunctions.GetAllStates()); 
+                ObservableCollection<StateMaster> stateList = new ObservableCollection<StateMaster>(BrisaRioFunctions.GetAllStates()); 
 
                 cmbState.ItemsSource = stateList;
                 cmbState.DisplayMemberPath = "StateName";
@@ -85,8 +84,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                ObservableCollection<UserRole> userRoles = new ObservableCollection<UserRole>();
-                userRoles = await userRoleService.GetUserRoles();
+                ObservableCollection<UserRole> userRoles = await userRoleService.GetUserRoles();
 
                 cmbUserRole.ItemsSource = userRoles;
                 cmbUserRole.DisplayMemberPath = "RoleName";
@@ -103,8 +101,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                User user = new User();
-                user = await userService.GetUserByID(userID);
+                User user = await userService.GetUserByID(userID);
                 if (user != null)
                 {
                     txtFullName.Text = user.FullName;

@@ -43,8 +43,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                UserRole userRole = new UserRole();
-                userRole = await userRoleService.GetUserRoleByID(userRoleID);
+                UserRole userRole = await userRoleService.GetUserRoleByID(userRoleID);
                 if (userRole is not null)
                 {
                     txtRoleName.Text = userRole.RoleName;

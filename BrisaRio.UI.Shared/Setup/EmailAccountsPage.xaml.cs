@@ -79,8 +79,7 @@ namespace BrisaRio.UI.Shared.Setup
             {
                 if (dgMailAccounts.SelectedItem != null)
                 {
-                    MailAccount selectedMailAccount = new MailAccount();
-                    selectedMailAccount = (MailAccount)dgMailAccounts.SelectedItem;
+                    MailAccount selectedMailAccount = (MailAccount)dgMailAccounts.SelectedItem;
                     Guid mailAccountID = selectedMailAccount.MailAccountID;
 
                     AddEmailAccountWindow addEmailAccountWindow = new AddEmailAccountWindow();
@@ -114,8 +113,7 @@ namespace BrisaRio.UI.Shared.Setup
                 }
                 if (MessageBox.Show("Are you sure you want to delete selected record(s).", "TorvaDor GST", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
-                    MailAccount selectedMailAccount = new MailAccount();
-                    selectedMailAccount = (MailAccount)dgMailAccounts.SelectedItem;
+                    MailAccount selectedMailAccount = (MailAccount)dgMailAccounts.SelectedItem;
                     Guid mailAccountID = selectedMailAccount.MailAccountID;
 
                     await mailAccountService.DeleteMailAccount(mailAccountID);
@@ -198,7 +196,7 @@ namespace BrisaRio.UI.Shared.Setup
                 {
                     cvMailAccounts.Filter = item =>
                     {
-                        if (item is MailAccount User)
+                        if (item is MailAccount mailAccount)
                         {
                             var filters = new Dictionary<string, string>
                             {
@@ -207,13 +205,13 @@ namespace BrisaRio.UI.Shared.Setup
                                 { "EmailID", filterMailAccount.EmailID }
                             };
 
-                            return (bool)filters.All(filter =>
+                            return filters.All(filter =>
                             {
                                 var value = filter.Key switch
                                 {
-                                    "AccountName" => User.AccountName,
-                                    "MailProvider" => User.MailProvider,
-                                    "EmailID" => User.EmailID,
+                                    "AccountName" => mailAccount.AccountName,
+                                    "MailProvider" => mailAccount.MailProvider,
+                                    "EmailID" => mailAccount.EmailID,
                                     _ => null
                                 };
 

@@ -65,12 +65,9 @@ namespace BrisaRio.UI.Shared.Setup
             {
                 try
                 {
-                    UserRole itemUserRole = new UserRole();
-                    itemUserRole = (UserRole)dgUserRoleDetails.SelectedItem;
+                    UserRole itemUserRole = (UserRole)dgUserRoleDetails.SelectedItem;
                     Guid userRoleID = itemUserRole.UserRoleID;
-                    bool isSystemDefined = false;
-
-                    isSystemDefined = itemUserRole.IsSystemDefined;
+                    bool isSystemDefined = itemUserRole.IsSystemDefined;
                     if (isSystemDefined == true)
                     {
                         MessageBox.Show("This is a Software Administrator Role and hence cannot be edited.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -101,20 +98,16 @@ namespace BrisaRio.UI.Shared.Setup
             {
                 if (dgUserRoleDetails.SelectedItem != null)
                 {
-                    UserRole selectedUserRole = new UserRole();
-                    selectedUserRole = (UserRole)dgUserRoleDetails.SelectedItem;
+                    UserRole selectedUserRole = (UserRole)dgUserRoleDetails.SelectedItem;
                     Guid userRoleID = selectedUserRole.UserRoleID;
-                    bool isSystemDefined = false;
-
-                    isSystemDefined = selectedUserRole.IsSystemDefined;
+                    bool isSystemDefined = selectedUserRole.IsSystemDefined;
                     if (isSystemDefined == true)
                     {
                         MessageBox.Show("This is a Software Administrator Role and hence cannot be deleted.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
 
-                    bool isUserRoleIDInUse = false;
-                    isUserRoleIDInUse = await userRoleService.GetUserRoleIDInUse(userRoleID);
+                    bool isUserRoleIDInUse = await userRoleService.GetUserRoleIDInUse(userRoleID);
                     if (isUserRoleIDInUse == true)
                     {
                         MessageBox.Show("This User Role is in use.", "TorvaDor GST", MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -47,8 +47,7 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
         {
             try
             {
-                ContactDetail contactDetail = new ContactDetail();
-                contactDetail = await contactDetailService.GetContactDetailByID(contactDetailID);
+                ContactDetail contactDetail = await contactDetailService.GetContactDetailByID(contactDetailID);
 
                 if (contactDetail != null)
                 {

@@ -12,7 +12,7 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
     public partial class SelectContactsWindow : Window
     {
         public string selectedEmailID = string.Empty;
-        public System.Collections.ObjectModel.ObservableCollection<BrisaRio.Core.Models.ContactDetails.ContactDetail> lsContactDetails = null;
+        public System.Collections.ObjectModel.ObservableCollection<ContactDetail> lsContactDetails = null;
         ICollectionView cvContactDetail = null;
 
         private readonly IContactDetailService contactDetailService = new ContactDetailService();
@@ -65,12 +65,11 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
                 {
                     int sNo = 1;
 
-                    ICollectionView cv = cvContactDetail;
-                    foreach (BrisaRio.Core.Models.ContactDetails.ContactDetail obj in cv)
+                    foreach (ContactDetail contactDetail in cvContactDetail)
                     {
-                        if (obj != null)
+                        if (contactDetail != null)
                         {
-                            obj.SrNo = sNo++;
+                            contactDetail.SrNo = sNo++;
                         }
                     }
                 }
@@ -85,9 +84,8 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
         {
             try
             {
-                ICollectionView cv = cvContactDetail;                
-                if (cv == null) return;
-                cv.Cast<BrisaRio.Core.Models.ContactDetails.ContactDetail>().ToList().ForEach(td => td.RecordSelected = true);
+                if (cvContactDetail == null) return;
+                cvContactDetail.Cast<ContactDetail>().ToList().ForEach(td => td.RecordSelected = true);
                 cvContactDetail.Refresh();                
             }
             catch (Exception)
@@ -100,9 +98,8 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
         {
             try
             {
-                ICollectionView cv = cvContactDetail;
-                if (cv == null) return;
-                cv.Cast<BrisaRio.Core.Models.ContactDetails.ContactDetail>().ToList().ForEach(td => td.RecordSelected = false);
+                if (cvContactDetail == null) return;
+                cvContactDetail.Cast<ContactDetail>().ToList().ForEach(td => td.RecordSelected = false);
                 cvContactDetail.Refresh();
             }
             catch (Exception)
@@ -129,10 +126,7 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
         {
             try
             {
-                bool selected = false;
-
-                ICollectionView cv = cvContactDetail;
-                selected = (cv != null) && cv.Cast<BrisaRio.Core.Models.ContactDetails.ContactDetail>().Any(td => td.RecordSelected);
+                bool selected = (cvContactDetail != null) && cvContactDetail.Cast<ContactDetail>().Any(td => td.RecordSelected);
 
                 if (!selected)
                 {
@@ -142,8 +136,7 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
 
                 if (selected)
                 {
-                    List<string> listEmails = new List<string>();
-                    listEmails = cvContactDetail.Cast<BrisaRio.Core.Models.ContactDetails.ContactDetail>().Where(w => w.RecordSelected).Select(s => s.EmailID).ToList();
+                    List<string> listEmails = cvContactDetail.Cast<ContactDetail>().Where(w => w.RecordSelected).Select(s => s.EmailID).ToList();
 
                     selectedEmailID = string.Join("; ", listEmails);
 
