@@ -22,8 +22,7 @@ namespace BrisaRio
 		{
 			try
 			{
-				DataTable dt = new DataTable();
-				dt = await PGSQLDataAccess.SQLFillDataTableExecuteReaderAsync("BrisaRio", "Select user_name from users", null);
+				DataTable dt = await PGSQLDataAccess.SQLFillDataTableExecuteReaderAsync("BrisaRio", "Select user_name from users", null);
 				if (dt != null)
 				{
 					cmbUserName.DisplayMemberPath = "user_name";
