@@ -63,7 +63,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
                     @"SELECT 1 FROM pg_database WHERE datname = @dbName;";
 
                 object result = await PGSQLDataAccess.SQLExecuteScalarAsync(
-                    "postgres",              // 👈 connect to system DB
+                    "postgres",              // connect to system DB
                     query,
                     cmd =>
                     {
@@ -98,31 +98,24 @@ namespace BrisaRioUtilities.DatabaseUtilities
                 if (confirm != MessageBoxResult.Yes)
                     return;
 
-                // ================= PROGRESS START =================
                 ShowProgress();
 
                 foreach (var db in selectedDbs)
                 {
-                    // 1️⃣ Set status before drop
                     db.DatabaseStatus = "Deleting...";
                     dgDeleteDatabase.Items.Refresh();
 
-                    // 2️⃣ Drop DB (safe background thread)
                     await Task.Run(async () => await DropDatabase(db.DatabaseName));
 
-                    // 3️⃣ Re-check using CURRENT function
                     bool exists = await DatabaseExistsAsync(db.DatabaseName);
 
-                    // 4️⃣ Update status
                     db.DatabaseStatus = exists ? "Failed" : "Not Exists";
 
-                    // 5️⃣ Clear checkbox
                     db.RecordSelected = false;
                 }
 
                 dgDeleteDatabase.Items.Refresh();
 
-                // ================= PROGRESS HIDE =================
                 HideProgress();
                 int failed = selectedDbs.Count(x => x.DatabaseStatus == "Failed");
                 if (failed > 0)
@@ -151,7 +144,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
                 await PGSQLDataAccess.SQLExecuteNonQueryAsync("postgres", terminateConn, cmd =>
                 {
-                    cmd.Parameters.AddWithValue("dbName", (object)dbName ?? string.Empty);
+                    cmd.Parameters.AddWithValue("dbName", dbName ?? string.Empty);
                 });
 
                 await PGSQLDataAccess.SQLExecuteNonQueryAsync("postgres", query, null);

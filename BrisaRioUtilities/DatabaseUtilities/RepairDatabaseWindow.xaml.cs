@@ -45,7 +45,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
                     });
                 }
 
-                dgDeleteDatabase.ItemsSource = dbList;
+                dgRepairDatabase.ItemsSource = dbList;
             }
             catch (Exception ex)
             {
@@ -69,7 +69,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
         {
             try
             {
-                var selectedDbs = (dgDeleteDatabase.ItemsSource as List<RepairDatabaseModel>)
+                var selectedDbs = (dgRepairDatabase.ItemsSource as List<RepairDatabaseModel>)
                                 .Where(x => x.RecordSelected)
                                 .ToList();
 
@@ -84,7 +84,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
                 foreach (var db in selectedDbs)
                 {
                     db.DatabaseStatus = "Repairing...";
-                    dgDeleteDatabase.Items.Refresh();
+                    dgRepairDatabase.Items.Refresh();
 
                     bool success = await Task.Run(() => RepairDatabase(db.DatabaseName));
 
@@ -92,7 +92,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
                     db.RecordSelected = false;
                 }
 
-                dgDeleteDatabase.Items.Refresh();
+                dgRepairDatabase.Items.Refresh();
                 HideProgress();
                 int failed = selectedDbs.Count(x => x.DatabaseStatus == "Repair Failed");
                 if (failed > 0)
@@ -111,7 +111,6 @@ namespace BrisaRioUtilities.DatabaseUtilities
         {
             try
             {
-                // 1) Normal repair steps
                 var steps = new List<string>
                 {
                     "CHECKPOINT;",
@@ -153,7 +152,7 @@ namespace BrisaRioUtilities.DatabaseUtilities
 
         private void chkSelectAll_Checked(object sender, RoutedEventArgs e)
         {
-            var list = dgDeleteDatabase.ItemsSource as List<RepairDatabaseModel>;
+            var list = dgRepairDatabase.ItemsSource as List<RepairDatabaseModel>;
             if (list != null)
             {
                 foreach (var item in list)
@@ -163,20 +162,20 @@ namespace BrisaRioUtilities.DatabaseUtilities
                         item.RecordSelected = true;
                     }
                 }
-                dgDeleteDatabase.Items.Refresh();
+                dgRepairDatabase.Items.Refresh();
             }
         }
 
         private void chkSelectAll_Unchecked(object sender, RoutedEventArgs e)
         {
-            var list = dgDeleteDatabase.ItemsSource as List<RepairDatabaseModel>;
+            var list = dgRepairDatabase.ItemsSource as List<RepairDatabaseModel>;
             if (list != null)
             {
                 foreach (var item in list)
                 {
                     item.RecordSelected = false;
                 }
-                dgDeleteDatabase.Items.Refresh();
+                dgRepairDatabase.Items.Refresh();
             }
         }
     }
