@@ -26,8 +26,8 @@ namespace BrisaRio.Core.Helper
                 .ToArray();
 
             // Enumerate fixed drives dynamically so installs on non-C: drives are found too.
-            var fixedDrives = System.IO.DriveInfo.GetDrives()
-                .Where(d => d.DriveType == System.IO.DriveType.Fixed);
+            var fixedDrives = DriveInfo.GetDrives()
+                .Where(d => d.DriveType == DriveType.Fixed);
 
             foreach (var drive in fixedDrives)
             {
