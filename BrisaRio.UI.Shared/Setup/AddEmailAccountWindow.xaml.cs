@@ -236,16 +236,11 @@ namespace BrisaRio.UI.Shared.Setup
 
                         if (!isEdit)
                         {
-                            (bool? _success, string _message, System.Guid? insertedID) = await this.mailAccountService.SaveMailAccount(mailAccount);
-
-                            success = _success;
-                            message = _message;
-                            Guid? insertedId = insertedID;
-
+                            (success, message, System.Guid? insertedID) = await this.mailAccountService.SaveMailAccount(mailAccount);
 
                             if (success.GetValueOrDefault())
                             {
-                                this.mailAccountID = insertedId.HasValue ? insertedId.GetValueOrDefault() : System.Guid.Empty;
+                                this.mailAccountID = insertedID.HasValue ? insertedID.GetValueOrDefault() : System.Guid.Empty;
                                 this.isEdit = true;
                             }
                             else
@@ -255,10 +250,7 @@ namespace BrisaRio.UI.Shared.Setup
                         }
                         else
                         {
-                            (bool? _success, string _message) = await this.mailAccountService.UpdateMailAccount(this.mailAccountID, mailAccount);
-                            
-                            success = _success;
-                            message = _message;
+                            (success, message) = await this.mailAccountService.UpdateMailAccount(this.mailAccountID, mailAccount);
                         }
 
                         if (success.GetValueOrDefault())
