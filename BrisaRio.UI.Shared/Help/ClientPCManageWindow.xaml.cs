@@ -64,11 +64,8 @@ namespace BrisaRio.UI.Shared.Help
             try
             {
                 ClientPCDetail? selectedClientPCDetail = (ClientPCDetail?)dgClientPC.SelectedItem;
-                Guid clientPCDetailID = Guid.Empty;
-                string clientPCName = string.Empty;
-
-                clientPCDetailID = selectedClientPCDetail.ClientPCDetailID;
-                clientPCName = selectedClientPCDetail.ClientPCName ?? string.Empty;
+                Guid clientPCDetailID = selectedClientPCDetail.ClientPCDetailID;
+                string clientPCName = selectedClientPCDetail.ClientPCName ?? string.Empty;
 
                 if (MessageBox.Show("Are you sure you want to Delete Client PC '" + clientPCName + "'", "TorvaDor", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {

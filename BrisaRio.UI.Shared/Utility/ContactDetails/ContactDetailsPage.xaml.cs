@@ -148,9 +148,7 @@ namespace BrisaRio.UI.Shared.Utility.ContactDetails
             {
                 try
                 {
-                    bool isRecordSelected = false;
-
-                    isRecordSelected = cvContactDetail?.Cast<ContactDetail>().Any(td => td.RecordSelected) ?? false;
+                    bool isRecordSelected = cvContactDetail?.Cast<ContactDetail>().Any(td => td.RecordSelected) ?? false;
 
                     if (!isRecordSelected)
                     {
