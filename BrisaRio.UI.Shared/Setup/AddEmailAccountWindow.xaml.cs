@@ -81,9 +81,7 @@ namespace BrisaRio.UI.Shared.Setup
         {
             try
             {
-                MailAccount mailAccount = new MailAccount();
-
-                mailAccount = await this. mailAccountService.GetMailAccountByID(this.mailAccountID);
+                MailAccount mailAccount = await this.mailAccountService.GetMailAccountByID(this.mailAccountID);
 
                 if (mailAccount != null)
                 {
